@@ -1,0 +1,40 @@
+using UnityEngine;
+
+/// <summary>
+/// These extensions let a prefab call Spawn or Recycle on itself and forward to ObjectPool.
+/// </summary>
+public static class ObjectPoolExtensions
+{
+	public static void CreatePool<T>(this T prefab) where T : Component
+	{
+		ObjectPool.CreatePool<T>(prefab);
+	}
+
+	public static T Spawn<T>(this T prefab, Vector3 position, Quaternion rotation) where T : Component
+	{
+		return ObjectPool.Spawn(prefab, position, rotation);
+	}
+	
+	public static T Spawn<T>(this T prefab, Vector3 position) where T : Component
+	{
+		return ObjectPool.Spawn(prefab, position, Quaternion.identity);
+	}
+	
+	public static T Spawn<T>(this T prefab) where T : Component
+	{
+		return ObjectPool.Spawn(prefab, Vector3.zero, Quaternion.identity);
+	}
+	
+	public static void Recycle<T>(this T obj) where T : Component
+	{
+		ObjectPool.Recycle<T>(obj);
+	}
+	
+	/// <summary>
+	/// This lacks "this", so it must be called as ObjectPoolExtensions.Count(prefab).
+	/// </summary>
+	public static int Count<T>(T prefab) where T : Component
+	{
+		return ObjectPool.Count(prefab);
+	}
+}
