@@ -116,6 +116,7 @@ public class AdvertController : MonoBehaviour
 	public void EarlyPrepInters()
 	{
 		if(GameStatistics.purchaseCount > 0) return;
+		PrepInters();
 	}
 
 	//After player death, pause, or results, try to request interstitial ad

@@ -116,11 +116,11 @@ public class EnemyController : MonoBehaviour
             damage = (long)Mathf.Ceil((float)(damage) * (float)abilityDamage / 100f);
         }
 
-		// A positive damageBonus lowers damage by that percentage. For example, with a bonus of
-		// 20, 100 damage becomes ceil(100 * 0.8) = 80.
+		// A positive damageBonus raises damage by that percentage. For example, with a bonus of
+		// 20, 100 damage becomes ceil(100 * 1.2) = 120.
 		if (GameStatistics.damageBonus > 0)
 		{
-			damage = (long)Mathf.Ceil((float)(damage) * (1f - GameStatistics.damageBonus/100f));
+			damage = (long)Mathf.Ceil((float)(damage) * (1f + GameStatistics.damageBonus/100f));
 		}
 
         if (!autoHit && GameState.isArtifactEquiped(ItemInfo.Type.GLOVES))

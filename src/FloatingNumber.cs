@@ -17,7 +17,7 @@ public class FloatingNumber : MonoBehaviour
     };
 
 
-	public void SetText(string text,Color col,TextSize textSize,float delay,float duration)
+	public void SetText(string text,Color col,TextSize textSize,float delay = 1f,float duration = 1f)
     {
         textObject.color = col;
         textObject.text = text;

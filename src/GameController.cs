@@ -189,8 +189,8 @@ public class GameController : MonoBehaviour {
 		if (delay > 0) {
 			p.SetButtonDelay(delay);
 		}
-		p.SetButton(PopupDialog.ButtonCode.Negative, "No", null, null);
-		p.SetButton(PopupDialog.ButtonCode.Positive, "Yes", gameObject, "ConfirmedQuitGame");
+		p.SetButton(PopupDialog.ButtonId.NO, "No", null, null);
+		p.SetButton(PopupDialog.ButtonId.YES, "Yes", gameObject, "ConfirmedQuitGame");
 	}
 
 	public void ConfirmedQuitGame() {
@@ -326,9 +326,10 @@ public class GameController : MonoBehaviour {
 	List<GameObject> windowList = new List<GameObject>();
 
 	public static void LogScreen(string screenName) {
-
+		Debug.Log("Screen: " + screenName);
 	}
 
 	public static void LogEvent(string category, string action, string label, long value) {
+		Debug.Log("Event: " + category + ", " + action + ", " + label + ", " + value);
 	}
 }

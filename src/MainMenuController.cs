@@ -1,4 +1,3 @@
-using AnimationOrTween;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -56,7 +55,7 @@ public class MainMenuController : MonoBehaviour {
 		}
 
 		//not showing leaderboards for unsupported platforms or amazon
-		if (SocialAPI.provider == SocialAPI.Provider.UNSUPPORTED || SocialAPI.provider == SocialAPI.Provider.AMAZON) {
+		if (SocialAPI.provider == SocialAPI.Provider.UNKNOWN || SocialAPI.provider == SocialAPI.Provider.AMAZON) {
 			leaderboards.SetActive (false);
 		}
 	}

@@ -29,6 +29,7 @@ public class Packer
         des.Mode = CipherMode.CBC;
         des.Padding = PaddingMode.PKCS7;
         des.Key = GameState.padding;
+        des.IV = GameState.padding;
 
         using (MemoryStream stream1 = new MemoryStream())
         {
@@ -49,13 +50,16 @@ public class Packer
         des.Mode = CipherMode.CBC;
         des.Padding = PaddingMode.PKCS7;
         des.Key = GameState.padding;
+        des.IV = GameState.padding;
 
         using (MemoryStream stream = new MemoryStream(encdata))
         {
             using (CryptoStream stream2 = new CryptoStream(stream,des.CreateDecryptor(),CryptoStreamMode.Read))
             {
                 byte[] array1 = new byte[16];
-                if (stream2.Read(array1,0,16) != 16) return null;
+                int got = 0, n;
+                while (got < 16 && (n = stream2.Read(array1,got,16 - got)) > 0) got += n;
+                if (got != 16) return null;
                 List<byte> list = new List<byte>();
                 int num;
                 while ((num = stream2.ReadByte()) != -1) {

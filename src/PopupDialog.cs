@@ -10,6 +10,10 @@ using System.Text;
 /// </summary>
 public class PopupDialog : MonoBehaviour, IPointerDownHandler {
 
+	public static class ButtonId {
+		public const int NO = 0, OK = 1, YES = 2;
+	}
+
 	public GameObject closeX;
 
 	public Text title;
@@ -201,7 +205,7 @@ public class PopupDialog : MonoBehaviour, IPointerDownHandler {
 		checkbox.isOn = !checkbox.isOn;
 	}
 
-	public void SetButton(int id, string text, GameObject obj, string method) {
+	public void SetButton(int id, string text, GameObject obj = null, string method = null) {
 		buttons[id].gameObject.SetActive(true);
 		buttons[id].GetComponentInChildren<Text>().text = text;
 		msgGameObj[id] = obj;

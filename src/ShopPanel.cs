@@ -161,7 +161,7 @@ public class ShopPanel : MonoBehaviour
 
     public void RestorePurchases()
     {
-        SocialAPI.inst.LoadData(GameState.playerClass, this.gameObject, "RestoredFromCloud", true);
+        SocialAPI.inst.LoadData((int)GameState.playerClass, this.gameObject, "RestoredFromCloud", true);
     }
 
     public void RestoredFromCloud(string data)

@@ -1,7 +1,9 @@
 using System;
+using System.Text;
 using UnityEngine;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
+using GooglePlayGames.BasicApi.SavedGame;
 
 public class SocialAPI : MonoBehaviour
 {
@@ -98,6 +100,18 @@ public class SocialAPI : MonoBehaviour
             requestLoadData = true; 
             return;       
         }
+        PlayGamesPlatform.Instance.SavedGame.OpenWithAutomaticConflictResolution(SAVE_FILENAME + slotNum, DataSource.ReadCacheOrNetwork,
+            ConflictResolutionStrategy.UseLongestPlaytime, (SavedGameRequestStatus status, ISavedGameMetadata game) =>
+        {
+            if (status != SavedGameRequestStatus.Success) return;
+            PlayGamesPlatform.Instance.SavedGame.ReadBinaryData(game, (SavedGameRequestStatus readStatus, byte[] data) =>
+            {
+                if (readStatus == SavedGameRequestStatus.Success && (forced || data.Length > 0))
+                {
+                    loadMsgGameObj.SendMessage(loadMsgMethod, Encoding.UTF8.GetString(data), SendMessageOptions.DontRequireReceiver);
+                }
+            });
+        });
     }
 
     public void SaveData(int slotNum,string data)
@@ -106,6 +120,13 @@ public class SocialAPI : MonoBehaviour
         {
             return;
         }
+        saveDataStr = data;
+        PlayGamesPlatform.Instance.SavedGame.OpenWithAutomaticConflictResolution(SAVE_FILENAME + slotNum, DataSource.ReadCacheOrNetwork,
+            ConflictResolutionStrategy.UseLongestPlaytime, (SavedGameRequestStatus status, ISavedGameMetadata game) =>
+        {
+            if (status != SavedGameRequestStatus.Success) return;
+            PlayGamesPlatform.Instance.SavedGame.CommitUpdate(game, new SavedGameMetadataUpdate.Builder().Build(), Encoding.UTF8.GetBytes(saveDataStr), (SavedGameRequestStatus saveStatus, ISavedGameMetadata saved) => {});
+        });
     }
 
     public void ShowAchievements()
