@@ -109,9 +109,10 @@ public static class Program {
 		return list;
 	}
 
-	// Where a name is looked for: the open windows top first, then the whole scene
+	// Where a name is looked for: the top window (a popup's background takes the touches meant for the one under it), else the whole scene
 	static IEnumerable<GameObject> Layers() {
-		return Enumerable.Reverse(Windows()).Concat(Host.Roots());
+		var w = Windows();
+		return w.Count > 0 ? w.Skip(w.Count - 1) : Host.Roots();
 	}
 
 	static IEnumerable<GameObject> Walk(GameObject go) {
