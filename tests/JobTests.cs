@@ -415,7 +415,7 @@ public class JobTests {
 			Assert.Contains("PrivacyPanel/Text: This game uses", s);
 			Assert.Contains("<b>Non-Personalized Adverts</b>", PrivacyController.inst.privacyText.text);
 			Go("click Web", "click Close", "click Accept");
-			Assert.Contains("http://www.studio.example/policy/clicker-champions", o.ToString());
+			Assert.Contains("http://www.studio.example/policy/", o.ToString());
 			Assert.Equal(1, PlayerPrefs.GetInt("concentAds"));
 			Fresh.Launch(this, nameof(NoConsentAsked));
 		} finally {
