@@ -340,57 +340,46 @@ public class JobTests {
 	public void GemPacksCreditedAndPurchaseResumes() {
 		if (Fresh.Run(this)) return;
 		Environment.SetEnvironmentVariable("ANDROID_INSTALLER", "com.amazon.venezia");
-		try {
-			p = new Play();
-			GameStatistics.GetStats(GameState.PlayerClass.WARRIOR).death_count = 1;
-			string s = Go("click Campaign", "click Warrior", "click Prep/Stones/0", "click x5", "screen");
-			Assert.Contains("GemsPopup/Dialog/Desc: Need 1450 more gems", s);
-			Go("click 900 Gems");
-			Assert.Equal(0L, (long)GameStatistics.gems);
-			OnePF.OpenIAB.TestCompletePurchase(PurchaseController.SKU_GEMS_900);
-			s = Go("screen");
-			Assert.Contains("Need 550 more gems", s);
-			Go("click 2500 Gems");
-			OnePF.OpenIAB.TestCompletePurchase(PurchaseController.SKU_GEMS_2500);
-			// enough: the popup closes and the stone purchase goes on
-			s = Go("screen");
-			Assert.DoesNotContain("[GemsPopup]", s);
-			Assert.Contains("[StonesPopup]", s);
-			Go("click x5", "click Yes");
-			Assert.Equal(5, GameStatistics.stones[1]);
-			Assert.Equal(1950L, (long)GameStatistics.gems);
-			Assert.Equal(2, GameStatistics.purchaseCount);
-			// the shop's gem packs
-			Go("click Fight", "click Shop", "click Gem Packs", "click Shop/Content/Gem Packs/List/0");
-			OnePF.OpenIAB.TestCompletePurchase(PurchaseController.SKU_GEMS_100);
-			Assert.Contains("Shop/Gems: 2050", Go("screen"));
-		} finally {
-			Environment.SetEnvironmentVariable("ANDROID_INSTALLER", null);
-		}
+		p = new Play();
+		GameStatistics.GetStats(GameState.PlayerClass.WARRIOR).death_count = 1;
+		string s = Go("click Campaign", "click Warrior", "click Prep/Stones/0", "click x5", "screen");
+		Assert.Contains("GemsPopup/Dialog/Desc: Need 1450 more gems", s);
+		Go("click 900 Gems");
+		Assert.Equal(0L, (long)GameStatistics.gems);
+		OnePF.OpenIAB.TestCompletePurchase(PurchaseController.SKU_GEMS_900);
+		s = Go("screen");
+		Assert.Contains("Need 550 more gems", s);
+		Go("click 2500 Gems");
+		OnePF.OpenIAB.TestCompletePurchase(PurchaseController.SKU_GEMS_2500);
+		// enough: the popup closes and the stone purchase goes on
+		s = Go("screen");
+		Assert.DoesNotContain("[GemsPopup]", s);
+		Assert.Contains("[StonesPopup]", s);
+		Go("click x5", "click Yes");
+		Assert.Equal(5, GameStatistics.stones[1]);
+		Assert.Equal(1950L, (long)GameStatistics.gems);
+		Assert.Equal(2, GameStatistics.purchaseCount);
+		// the shop's gem packs
+		Go("click Fight", "click Shop", "click Gem Packs", "click Shop/Content/Gem Packs/List/0");
+		OnePF.OpenIAB.TestCompletePurchase(PurchaseController.SKU_GEMS_100);
+		Assert.Contains("Shop/Gems: 2050", Go("screen"));
 	}
 
 	[Fact]
 	public void AdvertsBannerIntersAndNoneAfterPurchase() {
 		if (Fresh.Run(this)) return;
-		TextWriter old = Console.Out;
-		var o = new StringWriter();
-		Console.SetOut(o);
-		try {
-			Fight();
-			Assert.Contains("banner shown", o.ToString());
-			Surrender();
-			Go("click Next");
-			Assert.Contains("interstitial shown", o.ToString());
-			OnePF.OpenIAB.TestCompletePurchase(PurchaseController.SKU_GEMS_100);
-			o.GetStringBuilder().Clear();
-			Go("click Campaign", "click Warrior", "click Fight", "click Fight");
-			Surrender();
-			Go("click Next");
-			Fresh.Launch(this, nameof(Relaunch));
-			Assert.DoesNotContain("shown", o.ToString());
-		} finally {
-			Console.SetOut(old);
-		}
+		Fight();
+		Assert.Contains("banner shown", Fresh.Out);
+		Surrender();
+		Go("click Next");
+		Assert.Contains("interstitial shown", Fresh.Out);
+		OnePF.OpenIAB.TestCompletePurchase(PurchaseController.SKU_GEMS_100);
+		int seen = Fresh.Out.Length;
+		Go("click Campaign", "click Warrior", "click Fight", "click Fight");
+		Surrender();
+		Go("click Next");
+		Fresh.Launch(this, nameof(Relaunch));
+		Assert.DoesNotContain("shown", Fresh.Out.Substring(seen));
 	}
 
 	public void Relaunch() {
@@ -401,27 +390,18 @@ public class JobTests {
 	[Fact]
 	public void PrivacyConsentPolicyAndLink() {
 		if (Fresh.Run(this)) return;
-		string lang = Environment.GetEnvironmentVariable("LANG");
-		TextWriter old = Console.Out;
-		var o = new StringWriter();
 		Environment.SetEnvironmentVariable("LANG", "de_DE.UTF-8");
-		Console.SetOut(o);
-		try {
-			p = new Play();
-			string s = Go("screen");
-			Assert.Contains("Title: Non-Personalized Adverts", s);
-			Assert.DoesNotContain("banner shown", o.ToString());
-			s = Go("click PopupDialog/Dialog/Desc", "screen");
-			Assert.Contains("PrivacyPanel/Text: This game uses", s);
-			Assert.Contains("<b>Non-Personalized Adverts</b>", PrivacyController.inst.privacyText.text);
-			Go("click Web", "click Close", "click Accept");
-			Assert.Contains("http://www.studio.example/policy/", o.ToString());
-			Assert.Equal(1, PlayerPrefs.GetInt("concentAds"));
-			Fresh.Launch(this, nameof(NoConsentAsked));
-		} finally {
-			Console.SetOut(old);
-			Environment.SetEnvironmentVariable("LANG", lang);
-		}
+		p = new Play();
+		string s = Go("screen");
+		Assert.Contains("Title: Non-Personalized Adverts", s);
+		Assert.DoesNotContain("banner shown", Fresh.Out);
+		s = Go("click PopupDialog/Dialog/Desc", "screen");
+		Assert.Contains("PrivacyPanel/Text: This game uses", s);
+		Assert.Contains("<b>Non-Personalized Adverts</b>", PrivacyController.inst.privacyText.text);
+		Go("click Web", "click Close", "click Accept");
+		Assert.Contains("http://www.studio.example/policy/", Fresh.Out);
+		Assert.Equal(1, PlayerPrefs.GetInt("concentAds"));
+		Fresh.Launch(this, nameof(NoConsentAsked));
 	}
 
 	public void NoConsentAsked() {
@@ -434,22 +414,14 @@ public class JobTests {
 	[Fact]
 	public void SocialScreensAndNotSignedIn() {
 		if (Fresh.Run(this)) return;
-		TextWriter old = Console.Out;
-		var o = new StringWriter();
-		Console.SetOut(o);
 		Environment.SetEnvironmentVariable("ANDROID_INSTALLER", "com.android.vending");
-		try {
-			p = new Play();
-			Assert.True(Social.localUser.authenticated);
-			Go("click Leaderboards", "click Play Games");
-			Assert.Contains("Play Games: leaderboard screen", o.ToString());
-			Assert.Contains("Play Games: achievements screen", o.ToString());
-			Environment.SetEnvironmentVariable("ANDROID_INSTALLER", "com.amazon.venezia");
-			Fresh.Launch(this, nameof(NotSignedIn));
-		} finally {
-			Console.SetOut(old);
-			Environment.SetEnvironmentVariable("ANDROID_INSTALLER", null);
-		}
+		p = new Play();
+		Assert.True(Social.localUser.authenticated);
+		Go("click Leaderboards", "click Play Games");
+		Assert.Contains("Play Games: leaderboard screen", Fresh.Out);
+		Assert.Contains("Play Games: achievements screen", Fresh.Out);
+		Environment.SetEnvironmentVariable("ANDROID_INSTALLER", "com.amazon.venezia");
+		Fresh.Launch(this, nameof(NotSignedIn));
 	}
 
 	// Amazon hides the button; the sign-in of the default platform fails
@@ -466,18 +438,14 @@ public class JobTests {
 	public void CloudRestoresArtifactOnNewDevice() {
 		if (Fresh.Run(this)) return;
 		Environment.SetEnvironmentVariable("ANDROID_INSTALLER", "com.android.vending");
-		try {
-			Fight();
-			GameStatistics.gems = 1000;
-			Go("click Shop", "click Shop/Content/Items/List/4", "click Yes", "click Keep", "click Close");
-			GameState.coins = 100000;
-			Surrender();
-			Go("click OK", "click Next");
-			Environment.SetEnvironmentVariable("GAME_DATA_DIR", Directory.CreateTempSubdirectory("game-test").FullName);
-			Fresh.Launch(this, nameof(NewDevice));
-		} finally {
-			Environment.SetEnvironmentVariable("ANDROID_INSTALLER", null);
-		}
+		Fight();
+		GameStatistics.gems = 1000;
+		Go("click Shop", "click Shop/Content/Items/List/4", "click Yes", "click Keep", "click Close");
+		GameState.coins = 100000;
+		Surrender();
+		Go("click OK", "click Next");
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", Directory.CreateTempSubdirectory("game-test").FullName);
+		Fresh.Launch(this, nameof(NewDevice));
 	}
 
 	public void NewDevice() {

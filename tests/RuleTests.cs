@@ -280,21 +280,16 @@ public class RuleTests {
 	[Fact]
 	public void PrivacyByRegion() {
 		if (Fresh.Run(this)) return;
-		string lang = Environment.GetEnvironmentVariable("LANG");
-		try {
-			Environment.SetEnvironmentVariable("LANG", "en_GB.UTF-8");
-			var play = new Play();
-			Assert.Contains("PopupDialog/Dialog/Title: Non-Personalized Adverts", play.Screen());
-			Assert.False(PrivacyController.allowAds);
-			// region in the list: consent first; outside it: all adverts
-			foreach (string c in new[] { "de_DE.UTF-8 False", "nb_NO.UTF-8 False", "pt_PT False", "en_US.UTF-8 True", "de_CH.UTF-8 True", "C True" }) {
-				Environment.SetEnvironmentVariable("LANG", c.Split(' ')[0]);
-				PrivacyController.allowAds = PrivacyController.allowPersonalAds = false;
-				PrivacyController.CheckSettings();
-				Assert.Equal(c + " " + c.Split(' ')[1], c.Split(' ')[0] + " " + PrivacyController.allowAds + " " + PrivacyController.allowPersonalAds);
-			}
-		} finally {
-			Environment.SetEnvironmentVariable("LANG", lang);
+		Environment.SetEnvironmentVariable("LANG", "en_GB.UTF-8");
+		var play = new Play();
+		Assert.Contains("PopupDialog/Dialog/Title: Non-Personalized Adverts", play.Screen());
+		Assert.False(PrivacyController.allowAds);
+		// region in the list: consent first; outside it: all adverts
+		foreach (string c in new[] { "de_DE.UTF-8 False", "nb_NO.UTF-8 False", "pt_PT False", "en_US.UTF-8 True", "de_CH.UTF-8 True", "C True" }) {
+			Environment.SetEnvironmentVariable("LANG", c.Split(' ')[0]);
+			PrivacyController.allowAds = PrivacyController.allowPersonalAds = false;
+			PrivacyController.CheckSettings();
+			Assert.Equal(c + " " + c.Split(' ')[1], c.Split(' ')[0] + " " + PrivacyController.allowAds + " " + PrivacyController.allowPersonalAds);
 		}
 	}
 
