@@ -19,13 +19,17 @@ public static class Program {
 		while (!Application.quitRequested && (line = input.ReadLine()) != null && Exec(line, Console.Out)) { }
 	}
 
-	// Registers the scenes, loads scene 0 and steps until the Game scene runs.
+	// Registers the scenes, loads scene 0 and steps until the Game scene runs, printing the loading screen's percent as it changes.
 	public static void Start() {
 		string seed = Environment.GetEnvironmentVariable("SEED");
 		if (!string.IsNullOrEmpty(seed)) UnityEngine.Random.InitState(int.Parse(seed));
 		Scenes.Register();
 		Host.Start();
-		while (Scenes.game == null || GameController.inst != Scenes.game) Host.Step(DT);
+		string percent = Scenes.startup.percentText.text;
+		while (Scenes.game == null || GameController.inst != Scenes.game) {
+			Host.Step(DT);
+			if (Scenes.startup.percentText.text != percent) Console.WriteLine("Loading " + (percent = Scenes.startup.percentText.text));
+		}
 		Host.Step(DT);
 	}
 

@@ -7,6 +7,7 @@ using UnityEngine.UI;
 // The two scenes and the prefabs, built in code with the objects and fields the Unity scene files hold.
 public static class Scenes {
 	public static GameController game;
+	public static StartupController startup;
 	// The ScrollRect events: a scrollbar's new value goes to its list
 	public static Dictionary<Scrollbar, Action<float>> scrolls = new Dictionary<Scrollbar, Action<float>>();
 
@@ -127,7 +128,7 @@ public static class Scenes {
 	}
 
 	static void Startup() {
-		var s = Add<StartupController>(null, "Startup");
+		var s = startup = Add<StartupController>(null, "Startup");
 		s.percentText = Txt(s.gameObject, "Percent");
 		s.percentImage = Img(s.gameObject, "Bar");
 	}

@@ -155,7 +155,7 @@ public class AbilityController : MonoBehaviour
 			this.repRemain = 0;
 
 			triggerImage.SetCoolProgress(1);
-			triggerImage.SetCounter(Mathf.CeilToInt(coolRemain));
+			triggerImage.SetCounter((GameState.abilityCounters) ? Mathf.CeilToInt(coolRemain) : 0);
 		}
 
 		//Update cooldown timer and repeated actions over time

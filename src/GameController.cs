@@ -169,6 +169,7 @@ public class GameController : MonoBehaviour {
 		player.Respawn();
 
 		enemy.waveToaster.ResetToast();
+		player.toaster.ResetToast();
 		enemy.ToastWave();
 		enemy.SpawnEnemy();
 

@@ -209,6 +209,7 @@ public static class GameState {
 		Dictionary<string,string> d = Unpack(data, "Cloud save");
 		if (d == null) return;
 		CalcStats();
+		bool full = health >= max_health;
 		List<ItemInfo> cloud = new List<ItemInfo>(LoadItems(d, "equip", 8));
 		cloud.AddRange(LoadItems(d, "inv", 24));
 		foreach (ItemInfo item in cloud) {
@@ -221,6 +222,7 @@ public static class GameState {
 		rank = Math.Max(rank, (int)Num(d, "rank"));
 		rank_xp = Math.Max(rank_xp, Num(d, "rank_xp"));
 		CalcStats();
+		if (full) health = max_health;
 		Flush();
 	}
 

@@ -41,6 +41,7 @@ public class GemsPopup : MonoBehaviour, IPointerDownHandler {
         needGems = gems;
         msgGameObj = obj;
         msgMethod = method;
+        boughtSome = false;
 
         UpdateDesc();
 

@@ -35,6 +35,7 @@ public class SettingsPanel : MonoBehaviour {
 			return;
 
 		GameState.effectsVolume = effectsVolume.value;
+		effectsValue.text = GameState.effectsVolume.ToString("0.00");
 		GameState.confirmBuy = confirmBuy.isOn;
 		GameState.confirmSell = confirmSell.isOn;
 		GameState.abilityCounters = abilityCounters.isOn;

@@ -38,9 +38,14 @@ public class ShopItemController : MonoBehaviour, IPointerDownHandler {
 		priceIcon.gameObject.SetActive(true);
 		if (type == ItemInfo.Type.STONE) {
 			bool owned = GameStatistics.stones[quality] > 0;
-			desc.text = ItemDescription.GetStoneEffect(quality) + "\nOwned: " + GameStatistics.stones[quality] + (GameState.stonesActive[quality] ? "  <color=#009900>Active</color>" : string.Empty);
-			price.text = owned ? "Use" : "Buy";
+			bool active = GameState.stonesActive[quality];
+			desc.text = ItemDescription.GetStoneEffect(quality) + "\nOwned: " + GameStatistics.stones[quality] + (active ? "  <color=#009900>Active</color>" : string.Empty);
+			// An active stone is not offered again: its kind is already on for this life.
+			if (active)
+				item = null;
+			price.text = active ? string.Empty : owned ? "Use" : "Buy";
 			priceIcon.sprite = gemSprite;
+			priceIcon.gameObject.SetActive(!active);
 		} else if (item.isArtifact() && GameState.soldOut[(int)type - 1]) {
 			item = null;
 			desc.text = "Sold Out";

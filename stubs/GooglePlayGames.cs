@@ -1,4 +1,4 @@
-// Stand-in for the Google Play Games plugin: a local player signed in at once, screens printed, saved games kept as files.
+// Stand-in for the Google Play Games plugin: a local player signed in at once (turned down with env PLAY_GAMES_SIGN_IN=declined), screens printed, saved games kept as files.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -73,8 +73,8 @@ namespace GooglePlayGames
 
 		public void Authenticate(Action<bool> callback)
 		{
-			authenticated = true;
-			callback(true);
+			authenticated = Environment.GetEnvironmentVariable("PLAY_GAMES_SIGN_IN") != "declined";
+			callback(authenticated);
 		}
 	}
 

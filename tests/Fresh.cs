@@ -12,7 +12,7 @@ using Xunit;
 // process has them, with its own save folders, a seeded Random, and the log (standard error) and
 // standard output kept. The settings a test changes are given back after it.
 static class Fresh {
-	static string[] SETTINGS = { "LANG", "ANDROID_INSTALLER" };
+	static string[] SETTINGS = { "LANG", "ANDROID_INSTALLER", "PLAY_GAMES_SIGN_IN" };
 
 	public static bool Run(object test, [CallerMemberName] string method = null) {
 		if (AssemblyLoadContext.GetLoadContext(typeof(Fresh).Assembly) != AssemblyLoadContext.Default) return false;

@@ -40,6 +40,7 @@ public class JobTests {
 	public void StartupOpensMainMenuWithModesLocked() {
 		if (Fresh.Run(this)) return;
 		string screen = new Play().Screen();
+		Assert.Contains("Loading 30%", Fresh.Out);
 		Assert.Contains("MainMenu/Campaign [button]", screen);
 		Assert.Contains("MainMenu/Endless [button, locked]", screen);
 		Assert.Contains("MainMenu/Boss Lair [button, locked]", screen);
@@ -144,6 +145,7 @@ public class JobTests {
 		Assert.Contains("Recruit (0) → Recruit (1)", s);
 		s = Go("click OK", "click Next", "screen");
 		Assert.Contains("[MainMenu]", s);
+		Assert.DoesNotContain("LEVEL UP", Go("click Campaign", "click Warrior", "click Fight", "screen"));
 		var st = GameStatistics.GetStats(GameState.PlayerClass.WARRIOR);
 		Assert.Equal(1, st.rank);
 		Assert.Equal(1, st.death_count);
@@ -159,7 +161,8 @@ public class JobTests {
 		GameStatistics.stones[3] = 2;
 		string s = Go("click Campaign", "click Warrior", "screen");
 		Assert.Contains("Prep/Stones/2/Desc: +50% damage for one life | Owned: 2", s);
-		s = Go("click Prep/Stones/2", "screen");
+		// an active stone is not used again
+		s = Go("click Prep/Stones/2", "click Prep/Stones/2", "screen");
 		Assert.Contains("Owned: 1  Active", s);
 		Assert.True(GameState.stonesActive[3]);
 		s = Go("click Back", "screen");
@@ -306,7 +309,7 @@ public class JobTests {
 	public void SettingsSavedAtOnce() {
 		if (Fresh.Run(this)) return;
 		Fight();
-		Go("click Settings", "set Volume 0.5", "set Confirm Buy false", "set Ability Counters false");
+		Assert.Contains("Settings/Volume/Value: 0.50", Go("click Settings", "set Volume 0.5", "set Confirm Buy false", "set Ability Counters false", "screen"));
 		string prefs = File.ReadAllText(Path.Combine(Application.persistentDataPath, "playerprefs.txt"));
 		Assert.Contains(Uri.EscapeDataString("1,1,0.5,0,1,0,0"), prefs);
 		string s = Go("click Close", "click Fight", "screen");
@@ -359,6 +362,8 @@ public class JobTests {
 		Assert.Equal(5, GameStatistics.stones[1]);
 		Assert.Equal(1950L, (long)GameStatistics.gems);
 		Assert.Equal(2, GameStatistics.purchaseCount);
+		// closed without buying: the stones popup stays shut
+		Assert.DoesNotContain("[StonesPopup]", Go("click Prep/Stones/1", "click x25", "click X", "screen"));
 		// the shop's gem packs
 		Go("click Fight", "click Shop", "click Gem Packs", "click Shop/Content/Gem Packs/List/0");
 		OnePF.OpenIAB.TestCompletePurchase(PurchaseController.SKU_GEMS_100);
@@ -420,16 +425,15 @@ public class JobTests {
 		Go("click Leaderboards", "click Play Games");
 		Assert.Contains("Play Games: leaderboard screen", Fresh.Out);
 		Assert.Contains("Play Games: achievements screen", Fresh.Out);
-		Environment.SetEnvironmentVariable("ANDROID_INSTALLER", "com.amazon.venezia");
+		Environment.SetEnvironmentVariable("PLAY_GAMES_SIGN_IN", "declined");
 		Fresh.Launch(this, nameof(NotSignedIn));
 	}
 
-	// Amazon hides the button; the sign-in of the default platform fails
+	// The player turns sign-in down
 	public void NotSignedIn() {
 		p = new Play();
-		Assert.DoesNotContain("Leaderboards", Go("screen"));
-		SocialAPI.inst.ShowLeaderboards();
-		string s = Go("screen");
+		Assert.False(Social.localUser.authenticated);
+		string s = Go("click Leaderboards", "screen");
 		Assert.Contains("Title: Not Signed In", s);
 		Assert.Contains("Cannot show Leaderboards as signin was rejected", s);
 	}
@@ -457,6 +461,7 @@ public class JobTests {
 		// and the rank of the run that ended there
 		Assert.Equal(200L, (long)GameState.rank_xp);
 		Assert.Equal(1, (int)GameState.rank);
+		Assert.Equal((long)GameState.max_health, (long)GameState.health);
 		string s = Go("click Shop", "click Restore", "screen");
 		Assert.Contains("Your previous premium purchases | for the Warrior have been restored.", s);
 		Go("click OK", "click Close");
@@ -472,7 +477,7 @@ public class JobTests {
 		Surrender();
 		Go("click Next", "click Campaign", "click Warrior", "click Fight", "click Fight");
 		Kill();
-		Go("click Settings", "set Confirm Sell false", "click Close");
+		Go("click Settings", "set Confirm Sell false", "set Ability Counters false", "click Close");
 		AppDomain.CurrentDomain.SetData("coins", (long)GameState.coins);
 		Fresh.Launch(this, nameof(Resume));
 	}
@@ -484,6 +489,7 @@ public class JobTests {
 		Assert.Contains("HUD/Stage: Stage 1 - 1", s);
 		Assert.Contains("HUD/Enemy: Enemy 2 / 10", s);
 		Assert.Contains("Coins: " + AppDomain.CurrentDomain.GetData("coins") + " |", s);
+		Assert.DoesNotContain("Abilities/0/Counter", s);
 		Assert.False(GameState.confirmSell);
 		Assert.Equal(1, GameStatistics.GetStats(GameState.PlayerClass.WARRIOR).death_count);
 		Go("click Fight");

@@ -7,6 +7,9 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
+// The second halves of restarts are public for Fresh.Launch
+#pragma warning disable xUnit1013
+
 // The rules the jobs rest on. Fresh reruns a test without arguments, so each test's cases run in turn
 // inside it, each case named in its assertion.
 public class RuleTests {
