@@ -147,6 +147,7 @@ public class AdvertController : MonoBehaviour
 			}
 			else
 			{
+				googleInters.Destroy();
 				googleInters = null;
 			}
 		}
@@ -231,6 +232,7 @@ public class AdvertController : MonoBehaviour
 
 		googleInters.OnAdLoaded += GoogleIntersLoaded;
 		googleInters.OnAdFailedToLoad += GoogleIntersFailed;
+		googleInters.OnAdClosed += GoogleIntersClosed;
 
 		AdRequest.Builder builder = new AdRequest.Builder();
 
@@ -244,18 +246,25 @@ public class AdvertController : MonoBehaviour
 	private void GoogleIntersLoaded(object sender, System.EventArgs args)
 	{}
 
+	//A shown advert is released once the player closes it
+	private void GoogleIntersClosed(object sender, System.EventArgs args)
+	{
+		((InterstitialAd)sender).Destroy();
+	}
+
 	//Advert failed to load, so do nothing
 	private void GoogleIntersFailed(object sender, AdFailedToLoadEventArgs args)
 	{
 		try
 		{
 			// Cleanup is wrapped so a failing Destroy still lets the reference be cleared below.
-			googleInters.Destroy();
+			((InterstitialAd)sender).Destroy();
 		}
 		catch(System.Exception e)
 		{
 			Debug.Log("Google Interstitial cleanup failed: " + e);
 		}
-		googleInters = null;
+		// A newer request may have replaced the failed one since; that one is kept.
+		if(googleInters == sender) googleInters = null;
 	}
 }

@@ -243,6 +243,7 @@ public class EnemyInfo : MonoBehaviour
                 curStats.attack_delay = 0f;
                 curStats.xp = 0L;
                 curStats.coins = 0L;
+                curStats.gems = 0L;
                 return specSprites[0];
             }
             if (r < 2)

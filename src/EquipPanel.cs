@@ -121,8 +121,9 @@ public class EquipPanel : MonoBehaviour {
         popup.SetDescription(ItemDescription.GetKnownDesc(item));
         popup.SetItemImage(item.type, item.quality);
         // Equipped items compare against nothing, while inventory items compare against whatever
-        // sits in their type's equip slot.
-        ItemDescription.SetPopupDeltas(popup, GameState.equip[equipIndex], clickedItem < INV_ID_OFFSET ? null : item);
+        // sits in their type's equip slot; types past the equip array have no slot to compare.
+        if (equipIndex < GameState.equip.Length)
+            ItemDescription.SetPopupDeltas(popup, GameState.equip[equipIndex], clickedItem < INV_ID_OFFSET ? null : item);
         // Artifacts get no price and no Sell button, so they can only be equipped or unequipped
         // from here.
         if (!item.isArtifact()) {

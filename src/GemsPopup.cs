@@ -57,7 +57,7 @@ public class GemsPopup : MonoBehaviour, IPointerDownHandler {
     private void UpdateDesc() {
         // Gems still missing, e.g. need 500 with 120 held shows "Need 380 more gems".
         long val = needGems - GameStatistics.gems;
-        desc.text = "Need " + (val == 1 ? " 1 more gem" : val + " more gems");
+        desc.text = "Need " + (val == 1 ? "1 more gem" : val + " more gems");
     }
 
     public void BuyGems(string sku) {

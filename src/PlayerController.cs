@@ -161,7 +161,7 @@ public class PlayerController : MonoBehaviour {
 			TryHit (false, AbilityInfo.AbilityType.NONE, 0);
 			if (GameState.isArtifactEquiped (ItemInfo.Type.SHIELD) && GameState.playerClass == GameState.PlayerClass.ROGUE) {
 				if (Random.Range (0, 100) < 25) {
-					TryHit (true, AbilityInfo.AbilityType.NONE, 0);
+					TryHit (false, AbilityInfo.AbilityType.NONE, 0);
 				}
 			}
 		}

@@ -64,6 +64,7 @@ public class PopupDialog : MonoBehaviour, IPointerDownHandler {
 	/// state left by the previous use.
 	/// </summary>
 	public void SetTitle(string text) {
+		CancelInvoke("DelayedEnable");
 		CloseControl(true, 0f);
 		this.title.text = text;
 		desc.gameObject.SetActive(false);

@@ -177,12 +177,12 @@ public class ScorePanel : MonoBehaviour {
 			}
 		}
 
-		// Raising the count to 1 stops the short wait after the lines; a second tap is still
-		// needed to skip the bar.
-		if (skipDisplay < 1)
-			skipDisplay = 1;
 		for (int i = 0; i < 5 && skipDisplay < 1; ++i)
 			yield return new WaitForSeconds(0.1f);
+		// Raising the count to 1 after the short wait counts the finished lines as the first tap,
+		// so the next tap skips the bar.
+		if (skipDisplay < 1)
+			skipDisplay = 1;
 		spinSound.Play();
 
 		int rank = GameState.rank;

@@ -1,4 +1,4 @@
-// Stand-in for the Google Mobile Ads plugin: every load answers at once with a blank ad; showing one prints a line.
+// Stand-in for the Google Mobile Ads plugin: every load answers at once with a blank ad; showing one prints a line, and a shown interstitial closes at once.
 using System;
 using System.Collections.Generic;
 
@@ -69,6 +69,7 @@ namespace GoogleMobileAds.Api
 	{
 		public event EventHandler<EventArgs> OnAdLoaded;
 		public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+		public event EventHandler<EventArgs> OnAdClosed;
 		bool loaded;
 
 		public InterstitialAd(string adUnitId)
@@ -89,6 +90,7 @@ namespace GoogleMobileAds.Api
 		public void Show()
 		{
 			Console.WriteLine("interstitial shown");
+			OnAdClosed?.Invoke(this, EventArgs.Empty);
 		}
 
 		public void Destroy()

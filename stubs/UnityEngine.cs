@@ -119,6 +119,7 @@ namespace UnityEngine {
 		public Coroutine StartCoroutine(IEnumerator routine) { return Host.Run(this, routine); }
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine((IEnumerator)Host.Find(GetType(), methodName).Invoke(this, null)); }
 		public void Invoke(string methodName, float time) { Host.invokes.Add(new Host.Later { m = this, name = methodName, t = Time.time + time }); }
+		public void CancelInvoke(string methodName) { Host.invokes.RemoveAll(l => l.m == this && l.name == methodName); }
 	}
 
 	public sealed class Coroutine {

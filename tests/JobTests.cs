@@ -231,6 +231,11 @@ public class JobTests {
 		Assert.DoesNotContain("Items/Inventory/0 <", s);
 		Assert.Null(GameState.inv[2]);
 		Assert.True(GameState.coins > sold);
+		// a type with no equip slot opens its popup, and Equip leaves it in place
+		GameState.inv[3] = new ItemInfo(1, ItemInfo.Type.STONE, 1, 0);
+		Assert.Contains("Title: Stone of Experience", Go("click Items/Inventory/3", "screen"));
+		Go("click Equip");
+		Assert.NotNull(GameState.inv[3]);
 	}
 
 	[Fact]
