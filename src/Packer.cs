@@ -19,10 +19,10 @@ public class Packer
                 builder.Append(key).Append('\t').Append(val);
             }
         }
-        byte[] array1 = Encoding.UTF8.GetBytes(builder.ToString());
-        byte[] array2 = md5.ComputeHash(array1);
-        for (int i = 0; i < array1.Length; i++) {
-            array1[i] += array2[i % 16];
+        byte[] data = Encoding.UTF8.GetBytes(builder.ToString());
+        byte[] hash = md5.ComputeHash(data);
+        for (int i = 0; i < data.Length; i++) {
+            data[i] += hash[i % 16];
         }
 
         DESCryptoServiceProvider des = new DESCryptoServiceProvider();
@@ -31,14 +31,14 @@ public class Packer
         des.Key = GameState.padding;
         des.IV = GameState.padding;
 
-        using (MemoryStream stream1 = new MemoryStream())
+        using (MemoryStream stream = new MemoryStream())
         {
-            using (CryptoStream stream2 = new CryptoStream(stream1,des.CreateEncryptor(),CryptoStreamMode.Write))
+            using (CryptoStream crypto = new CryptoStream(stream,des.CreateEncryptor(),CryptoStreamMode.Write))
             {
-                stream2.Write(array2,0,16);
-                stream2.Write(array1,0,array1.Length);
-                stream2.FlushFinalBlock();
-                return Convert.ToBase64String(stream1.ToArray());
+                crypto.Write(hash,0,16);
+                crypto.Write(data,0,data.Length);
+                crypto.FlushFinalBlock();
+                return Convert.ToBase64String(stream.ToArray());
             }
         }
     }
@@ -54,27 +54,27 @@ public class Packer
 
         using (MemoryStream stream = new MemoryStream(encdata))
         {
-            using (CryptoStream stream2 = new CryptoStream(stream,des.CreateDecryptor(),CryptoStreamMode.Read))
+            using (CryptoStream crypto = new CryptoStream(stream,des.CreateDecryptor(),CryptoStreamMode.Read))
             {
-                byte[] array1 = new byte[16];
+                byte[] hash = new byte[16];
                 int got = 0, n;
-                while (got < 16 && (n = stream2.Read(array1,got,16 - got)) > 0) got += n;
+                while (got < 16 && (n = crypto.Read(hash,got,16 - got)) > 0) got += n;
                 if (got != 16) return null;
                 List<byte> list = new List<byte>();
                 int num;
-                while ((num = stream2.ReadByte()) != -1) {
+                while ((num = crypto.ReadByte()) != -1) {
                     list.Add((byte)num);
                 }
-                byte[] array2 = list.ToArray();
-                for (int i = 0; i < array2.Length; i++) {
-                    array2[i] = (byte)(array2[i] - array1[i % 16]);
+                byte[] data = list.ToArray();
+                for (int i = 0; i < data.Length; i++) {
+                    data[i] = (byte)(data[i] - hash[i % 16]);
                 }
-                byte[] array3 = md5.ComputeHash(array2);
+                byte[] check = md5.ComputeHash(data);
                 for (int i = 0; i < 16; i++) {
-                    if (array3[i] != array1[i]) return null;
+                    if (check[i] != hash[i]) return null;
                 }
 
-                string[] lines = Encoding.UTF8.GetString(array2).Split('\n');
+                string[] lines = Encoding.UTF8.GetString(data).Split('\n');
                 Dictionary<string,string> dict = new Dictionary<string,string>();
                 for (int i = 0; i < lines.Length; i++)
                 {
