@@ -56,14 +56,14 @@ public class AbilityController : MonoBehaviour
 			if(rank < AbilityInfo.UNLOCK_RANKS[i])
 				continue;		//Go to next (lower) level if the player rank is too low
 
-			int ratio;
-			// Starting at i, step by 3 while the next tier's unlock rank is met; ratio ends as i,
+			int abNum;
+			// Starting at i, step by 3 while the next tier's unlock rank is met; abNum ends as i,
 			// i+3 or i+6. Example: rank 30 with i=0 passes UNLOCK_RANKS[3]=20 but fails
-			// UNLOCK_RANKS[6]=36, so ratio is 3.
-			for(ratio = i; (ratio + 3) < AbilityInfo.UNLOCK_RANKS.Length && rank >= AbilityInfo.UNLOCK_RANKS[ratio + 3]; ratio += 3);		//Find greatest level for given player rank
+			// UNLOCK_RANKS[6]=36, so abNum is 3.
+			for(abNum = i; (abNum + 3) < AbilityInfo.UNLOCK_RANKS.Length && rank >= AbilityInfo.UNLOCK_RANKS[abNum + 3]; abNum += 3);		//Find greatest level for given player rank
 
 			//Create and add ability
-			AbilityInfo.Stats stats = AbilityInfo.GetStats(GameState.playerClass, ratio);
+			AbilityInfo.Stats stats = AbilityInfo.GetStats(GameState.playerClass, abNum);
 
 			ItemImageController trigger = Instantiate(itemPrefab, triggerListObj.transform.position, triggerListObj.transform.rotation) as ItemImageController;
 			trigger.transform.SetParent(triggerListObj.transform);

@@ -288,13 +288,13 @@ public class EnemyController : MonoBehaviour
 
         if (boss_kills == 4 && (int)stats.max_stage_completed < 4)
         {
-            Sprite[] pci = GameController.inst.player.playerClassImages;
+            Sprite[] classImages = GameController.inst.player.playerClassImages;
             PopupDialog pdlg = GameController.inst.OpenMainPopup("Unlocked Endless");
             // Player class values appear to be 1-based here, hence the - 1 when indexing. A value
             // of 0 would fail this check and throw.
-            if ((int)pc <= pci.Length)
+            if ((int)pc <= classImages.Length)
             {
-                pdlg.SetImageSprite(pci[(int)pc - 1]);
+                pdlg.SetImageSprite(classImages[(int)pc - 1]);
             }
             pdlg.SetDescription(GameState.ReplacePCinText("<color=#009900>Stage 4 completed.\nEndless mode is now\nunlocked for the %PC%.</color>"));
             pdlg.CloseControl(false, 300f);
@@ -304,11 +304,11 @@ public class EnemyController : MonoBehaviour
         }
         if (boss_kills == 10 && (int)stats.max_stage_completed < 10)
         {
-            Sprite[] pci = GameController.inst.player.playerClassImages;
+            Sprite[] classImages = GameController.inst.player.playerClassImages;
             PopupDialog pdlg = GameController.inst.OpenMainPopup("Unlocked Boss Lair");
-            if ((int)pc <= pci.Length)
+            if ((int)pc <= classImages.Length)
             {
-                pdlg.SetImageSprite(pci[(int)pc - 1]);
+                pdlg.SetImageSprite(classImages[(int)pc - 1]);
             }
             pdlg.SetDescription(GameState.ReplacePCinText("<color=#009900>Final stage completed.\nBoss Lair is now\nunlocked for the %PC%.\n\nYour starting level on Boss Lair is level " + GameState.level + ".</color>"));
             pdlg.CloseControl(false, 300f);
@@ -546,7 +546,7 @@ public class EnemyController : MonoBehaviour
 
         // SpawnMonster has to run before the health and mana are read, because it fills
         // EnemyInfo.curStats.
-        Sprite sandswirl = enemyInfo.SpawnMonster(GameState.stageNum, GameState.waveNum, GameState.enemyNum);
+        Sprite sprite = enemyInfo.SpawnMonster(GameState.stageNum, GameState.waveNum, GameState.enemyNum);
 
         UpdateEnemiesInWave(true);
 
@@ -575,7 +575,7 @@ public class EnemyController : MonoBehaviour
         }
         transform.localScale = new Vector3(1, 1, 1);
         GetComponent<Renderer>().material.color = Color.white;
-        ((SpriteRenderer)GetComponent<Renderer>()).sprite = sandswirl;
+        ((SpriteRenderer)GetComponent<Renderer>()).sprite = sprite;
 
         // Backgrounds 0 to 9 are for normal stages and 10 and up for ultimate, so backSprites
         // needs at least 10 more entries than the highest ultimate stage index modulo 10.

@@ -189,11 +189,11 @@ public class EnemyInfo : MonoBehaviour
     {
         if (GameState.gameMode == GameState.GameMode.ULTIMATE)
         {
-            int ual = stageNum * ULTI_PER_STAGE + waveNum;
-            curStats = ultiStats[ual];
+            int ultiIndex = stageNum * ULTI_PER_STAGE + waveNum;
+            curStats = ultiStats[ultiIndex];
             // Later ultimate bosses attack faster. For example, index 0 gives a factor of 0.97 and
             // index 24 gives 0.25.
-            float attackBoost = 0.97f - ual * 0.03f;
+            float attackBoost = 0.97f - ultiIndex * 0.03f;
             long damage = curStats.attack;
             curStats.health *= 15L;
             curStats.attack = (long)Mathf.Ceil((float)damage * 1.6f);
@@ -206,13 +206,13 @@ public class EnemyInfo : MonoBehaviour
             curStats.mattack = (long)Mathf.Ceil((float)damage * 2.5f);
             curStats.mattack_delay = 2.5f * attackBoost;
 
-            curStats.boss_num = ual + 1;
-            return ultiSprites[ual % (ultiSprites.Length)];
+            curStats.boss_num = ultiIndex + 1;
+            return ultiSprites[ultiIndex % (ultiSprites.Length)];
         }
 
         // Endless mode always starts from row 0 and scales it by position further down.
-        int wsi = GameState.gameMode == GameState.GameMode.ENDLESS ? 0 : stageNum * WAVES_PER_STAGE + waveNum; 
-        curStats = waveStats[wsi];
+        int waveIndex = GameState.gameMode == GameState.GameMode.ENDLESS ? 0 : stageNum * WAVES_PER_STAGE + waveNum; 
+        curStats = waveStats[waveIndex];
         // Attack delay shrinks by 5% per stage, and from stage 9 on it is halved.
         float attackDelayBoost = stageNum >= 9 ? 0.5f : 1f - stageNum * 0.05f;
         if (waveNum == 5)
@@ -258,10 +258,10 @@ public class EnemyInfo : MonoBehaviour
             }
         }
         int loc_stage = stageNum % MAIN_STAGES;
-        // loc_ally uses 5 entries per stage, so the strength, agility and magic sprite arrays need
+        // spriteIndex uses 5 entries per stage, so the strength, agility and magic sprite arrays need
         // MAIN_STAGES * 5 entries. waveNum here is below 5 because wave 5 returned earlier as a
         // boss.
-        int loc_ally = loc_stage * MWAVES_PER_STAGE + waveNum;
+        int spriteIndex = loc_stage * MWAVES_PER_STAGE + waveNum;
         // Endless mode cycles through strength, agility and magic types by enemy number. Story
         // mode picks at random and re-rolls once to make a repeat of the last type less likely.
         int mType = enemyNum % 3;
@@ -275,10 +275,10 @@ public class EnemyInfo : MonoBehaviour
         }
         else
         {
-            int loglin = (stageNum * MWAVES_PER_STAGE + waveNum) * 3 + mType;
+            int endlessIndex = (stageNum * MWAVES_PER_STAGE + waveNum) * 3 + mType;
             // The growth factor starts at 14/15 for the first endless enemy and reaches 2.0 at the
             // 16th. Health grows with its cube and attack with its square.
-            float lfactor = (loglin + 14) / 15f;
+            float lfactor = (endlessIndex + 14) / 15f;
             curStats.health = (long)Mathf.Ceil((float)(curStats.health) * Mathf.Pow(lfactor, 3));
             curStats.attack = (long)Mathf.Ceil((float)(curStats.attack) * Mathf.Pow(lfactor, 2));
             curStats.xp = (long)Mathf.Ceil(50 * Mathf.Pow(lfactor, 2.5f));
@@ -294,7 +294,7 @@ public class EnemyInfo : MonoBehaviour
             curStats.attack = (long)Mathf.Ceil((float)curStats.attack * 1.5f);
             curStats.attack_delay = 3f * attackDelayBoost;
             curStats.xp = (int)Mathf.Ceil((float)(curStats.xp) * 1.5f);
-            return strSprites[loc_ally];
+            return strSprites[spriteIndex];
         }
         else if (mType == 1)
         {
@@ -305,7 +305,7 @@ public class EnemyInfo : MonoBehaviour
             curStats.crit_damage = Mathf.CeilToInt((float)(curStats.crit_damage) * 1.5f);
             curStats.xp = (long)Mathf.Ceil((float)(curStats.xp) * 1.2f);
             curStats.coins = (long)Mathf.Ceil((float)(curStats.coins) * 1.5f);
-            return agilSprites[loc_ally];
+            return agilSprites[spriteIndex];
         }
         else if (mType == 2)
         {
@@ -314,7 +314,7 @@ public class EnemyInfo : MonoBehaviour
             curStats.attack_delay = 2.5f * attackDelayBoost;
             curStats.xp = (long)Mathf.Ceil((float)(curStats.xp) * 1.3f);
             curStats.coins = (long)Mathf.Ceil((float)(curStats.coins) * 1.3f);
-            return magSprites[loc_ally];
+            return magSprites[spriteIndex];
         }
 
         return null;

@@ -299,8 +299,8 @@ public class ScorePanel : MonoBehaviour {
 			popup.SetAbilityDelta("Duration", prev != null ? prev.duration + artDuration : 0, abil.duration + artDuration, false, "s", true);
 		}
 		if (abil.cooldown > 0) {
-			int artDuration = (GameState.isArtifactEquiped(ItemInfo.Type.BOOTS) ? 3 : 0) + GameStatistics.cooldownBonus;
-			popup.SetAbilityDelta("Cooldown", prev != null ? prev.cooldown - artDuration : 0, abil.cooldown - artDuration, false, "s", true);
+			int cooldownBonus = (GameState.isArtifactEquiped(ItemInfo.Type.BOOTS) ? 3 : 0) + GameStatistics.cooldownBonus;
+			popup.SetAbilityDelta("Cooldown", prev != null ? prev.cooldown - cooldownBonus : 0, abil.cooldown - cooldownBonus, false, "s", true);
 		}
 		// Each OK calls back here until every new ability has been shown.
 		popup.SetButton(1, "OK", gameObject, "ShowNewAbility");

@@ -178,11 +178,11 @@ public class ShopPanel : MonoBehaviour
         }
 
         string playerName = GameState.PlayerClassName(GameState.playerClass);
-        string moo = anyMerged ? "Your previous premium purchases\nfor the " + playerName + " have been restored." :
+        string message = anyMerged ? "Your previous premium purchases\nfor the " + playerName + " have been restored." :
                      "No previous premium purchases\nfound for the " + playerName + ",\nso no purchases were restored.";
 
         PopupDialog popup = GameController.inst.OpenMainPopup("Restore Premium Purchases");
-        popup.SetDescription(moo);
+        popup.SetDescription(message);
         popup.SetButton(PopupDialog.ButtonId.OK, "OK", null, null);
     }
 
