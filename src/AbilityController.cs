@@ -37,7 +37,7 @@ public class AbilityController : MonoBehaviour
 		//Make 4 stone items in order for player to see what is ready
 		for(int i = 0; i < 4; ++i)
 		{
-			ItemImageController stone = Instantiate(itemPrefab, activeListObj.transform.position, activeListObj.transform.rotation) as ItemImageController;
+			ItemImageController stone = Instantiate(itemPrefab, activeListObj.transform.position, activeListObj.transform.rotation);
 			stone.transform.SetParent(activeListObj.transform);
 			stone.transform.localScale = Vector3.one;
 			stone.SetType(ItemInfo.Type.STONE, i+1);
@@ -65,7 +65,7 @@ public class AbilityController : MonoBehaviour
 			//Create and add ability
 			AbilityInfo.Stats stats = AbilityInfo.GetStats(GameState.playerClass, abNum);
 
-			ItemImageController trigger = Instantiate(itemPrefab, triggerListObj.transform.position, triggerListObj.transform.rotation) as ItemImageController;
+			ItemImageController trigger = Instantiate(itemPrefab, triggerListObj.transform.position, triggerListObj.transform.rotation);
 			trigger.transform.SetParent(triggerListObj.transform);
 			trigger.transform.localScale = Vector3.one;
 			trigger.SetSprite(AbilityInfo.GetSprite(stats.type));
@@ -75,7 +75,7 @@ public class AbilityController : MonoBehaviour
 			// counter, so it gets one like the timed abilities do.
 			if(stats.duration > 0 || stats.type == AbilityInfo.AbilityType.DIVINE_SHIELD)
 			{
-				active = Instantiate(itemPrefab, activeListObj.transform.position, activeListObj.transform.rotation) as ItemImageController;
+				active = Instantiate(itemPrefab, activeListObj.transform.position, activeListObj.transform.rotation);
 				active.transform.SetParent(activeListObj.transform);
 				active.transform.localScale = Vector3.one;
 				active.SetSprite(AbilityInfo.GetSprite(stats.type));

@@ -37,19 +37,19 @@ public class ClassMenuController : MonoBehaviour
 		{
 			case GameState.GameMode.STORY:
 				//Story Mode shows class rank and best stage reached
-				int stageNumber = ((int)stats.best_waves - 1) / 6 + 1;
-				int waveNumber = ((int)stats.best_waves - 1) % 6 + 1;
+				int stageNumber = (stats.best_waves - 1) / 6 + 1;
+				int waveNumber = (stats.best_waves - 1) % 6 + 1;
 
-				line1.text = GameState.RankName(pc, (int)stats.rank);
+				line1.text = GameState.RankName(pc, stats.rank);
 				// Ten completed stages count as the whole campaign, which also gates Ultimate
 				// below.
-				line2.text = "Best: " + (((int)stats.max_stage_completed >= 10) ? "Completed" : (waveNumber <= 0) ? "None" : "Stage " + stageNumber + " - " + ((waveNumber == 6) ? "Boss" : waveNumber.ToString()));
+				line2.text = "Best: " + ((stats.max_stage_completed >= 10) ? "Completed" : (waveNumber <= 0) ? "None" : "Stage " + stageNumber + " - " + ((waveNumber == 6) ? "Boss" : waveNumber.ToString()));
 				cg.alpha = 1;
 				cg.interactable = true;
 				break;
 			case GameState.GameMode.ENDLESS:
 				//Endless Mode shows special message until stage 4 has been completed
-				if((int)stats.max_stage_completed < 4)
+				if(stats.max_stage_completed < 4)
 				{
 					line1.text = "Beat Campaign";
 					line2.text = "stage 4 to unlock";
@@ -58,15 +58,15 @@ public class ClassMenuController : MonoBehaviour
 				}
 				else
 				{
-					line1.text = GameState.RankName(pc, (int)stats.rank);
-					line2.text = "Best: " + (((long)stats.best_kills <= 0) ? "None" : stats.best_kills.ToString());
+					line1.text = GameState.RankName(pc, stats.rank);
+					line2.text = "Best: " + ((stats.best_kills <= 0) ? "None" : stats.best_kills.ToString());
 					cg.alpha = 1;
 					cg.interactable = true;
 				}
 				break;
 			case GameState.GameMode.ULTIMATE:
 				//Ultimate Mode shows special message until the final stage has been completed
-				if((int)stats.max_stage_completed < 10)
+				if(stats.max_stage_completed < 10)
 				{
 					line1.text = "Complete Campaign";
 					line2.text = "final stage to unlock";
@@ -76,7 +76,7 @@ public class ClassMenuController : MonoBehaviour
 				else
 				{
 					line1.text = "Start level: " + stats.ulti_level;
-					line2.text = "Best: " + (((long)stats.best_ulti_bosses <= 0) ? "None" : stats.best_ulti_bosses.ToString());
+					line2.text = "Best: " + ((stats.best_ulti_bosses <= 0) ? "None" : stats.best_ulti_bosses.ToString());
 					cg.alpha = 1;
 					cg.interactable = true;
 				}

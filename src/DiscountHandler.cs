@@ -61,7 +61,7 @@ public class DiscountHandler : MonoBehaviour {
 			return;
 		}
 		int index = (int)discountItem.type - 1;
-		GameStatistics.gems -= (long)discountPrice;
+		GameStatistics.gems -= discountPrice;
 		GameState.equip[index] = discountItem;
 		GameState.CalcStats();
 		GameState.Flush(true);

@@ -286,7 +286,7 @@ public class EnemyController : MonoBehaviour
         GameState.PlayerClass pc = GameState.playerClass;
         GameStatistics.Stats stats = GameStatistics.GetStats(pc);
 
-        if (boss_kills == 4 && (int)stats.max_stage_completed < 4)
+        if (boss_kills == 4 && stats.max_stage_completed < 4)
         {
             Sprite[] classImages = GameController.inst.player.playerClassImages;
             PopupDialog pdlg = GameController.inst.OpenMainPopup("Unlocked Endless");
@@ -302,7 +302,7 @@ public class EnemyController : MonoBehaviour
             pdlg.SetButton(1, "OK", null, null);
             GameController.inst.player.PlayBattleSound(PlayerController.BattleSound.TADA, 0f);
         }
-        if (boss_kills == 10 && (int)stats.max_stage_completed < 10)
+        if (boss_kills == 10 && stats.max_stage_completed < 10)
         {
             Sprite[] classImages = GameController.inst.player.playerClassImages;
             PopupDialog pdlg = GameController.inst.OpenMainPopup("Unlocked Boss Lair");

@@ -301,8 +301,8 @@ public class EnemyInfo : MonoBehaviour
             curStats.health = (long)Mathf.Ceil((float)(curStats.health) * 1.5f);
             curStats.attack = (long)Mathf.Ceil((float)(curStats.attack) * 1.5f);
             curStats.attack_delay = 1.5f * attackDelayBoost;
-            curStats.crit_chance = Mathf.CeilToInt((float)(curStats.crit_chance) * 1.5f);
-            curStats.crit_damage = Mathf.CeilToInt((float)(curStats.crit_damage) * 1.5f);
+            curStats.crit_chance = Mathf.CeilToInt(curStats.crit_chance * 1.5f);
+            curStats.crit_damage = Mathf.CeilToInt(curStats.crit_damage * 1.5f);
             curStats.xp = (long)Mathf.Ceil((float)(curStats.xp) * 1.2f);
             curStats.coins = (long)Mathf.Ceil((float)(curStats.coins) * 1.5f);
             return agilSprites[spriteIndex];

@@ -68,8 +68,7 @@ public class PrepPanel : MonoBehaviour {
 
 	public void BuyItem(int id) {
 		clickedItem = id;
-		int selected = clickedItem;
-		ItemInfo item = shopItems[selected].item;
+		ItemInfo item = shopItems[clickedItem].item;
 		if (item == null) // Sold Out
 			return;
 

@@ -201,12 +201,11 @@ public class ShopPanel : MonoBehaviour
             // The chosen index is kept for ConfirmedBuy and for the retry in GemsBought.
             clickedItem = id;
 
-            int itemToBuy = clickedItem;
-            ItemInfo item = shopItems[itemToBuy].item;
+            ItemInfo item = shopItems[clickedItem].item;
             if (item == null) return;
 
             // Artifacts are paid in gems, so the coin check applies only to other items.
-            if (!item.isArtifact() && GameState.coins < (long)item.GetBuyPrice())
+            if (!item.isArtifact() && GameState.coins < item.GetBuyPrice())
             {
                 PopupDialog popup = GameController.inst.OpenMainPopup("Not Enough Coins");
                 popup.SetDescription("Cannot buy the item as you do not have enough coins.");
@@ -216,7 +215,7 @@ public class ShopPanel : MonoBehaviour
 
             // With billing available, a gem shortage is not blocked here; ConfirmedBuy offers a
             // gem pack instead.
-            if (!PurchaseController.billingSupported && item.isArtifact() && GameStatistics.gems < (long)item.GetBuyPrice())
+            if (!PurchaseController.billingSupported && item.isArtifact() && GameStatistics.gems < item.GetBuyPrice())
             {
                 PopupDialog popup = GameController.inst.OpenMainPopup("Not Enough Gems");
                 popup.SetDescription("Cannot buy the item as you do not have enough gems.");
@@ -271,13 +270,12 @@ public class ShopPanel : MonoBehaviour
 
     public void ConfirmedBuy()
     {
-        int buying = clickedItem;
-        ItemInfo item = shopItems[buying].item;
+        ItemInfo item = shopItems[clickedItem].item;
         if (item == null) return;
 
         // After gems are bought, GemsBought reruns BuyItem, which repeats every check and the slot
         // search.
-        if (item.isArtifact() && GameStatistics.gems < (long)item.GetBuyPrice())
+        if (item.isArtifact() && GameStatistics.gems < item.GetBuyPrice())
         {
             GameController.inst.OpenGemsPopup(item.GetBuyPrice(), "GemsForArtifact", this.gameObject, "GemsBought");
             return;
