@@ -37,13 +37,13 @@ public class ClassMenuController : MonoBehaviour
 		{
 			case GameState.GameMode.STORY:
 				//Story Mode shows class rank and best stage reached
-				int stageNumber = (stats.best_waves - 1) / 6 + 1;
-				int waveNumber = (stats.best_waves - 1) % 6 + 1;
+				int stageNumber = (stats.best_waves - 1) / EnemyInfo.WAVES_PER_STAGE + 1;
+				int waveNumber = (stats.best_waves - 1) % EnemyInfo.WAVES_PER_STAGE + 1;
 
 				line1.text = GameState.RankName(pc, stats.rank);
 				// Ten completed stages count as the whole campaign, which also gates Ultimate
 				// below.
-				line2.text = "Best: " + ((stats.max_stage_completed >= 10) ? "Completed" : (waveNumber <= 0) ? "None" : "Stage " + stageNumber + " - " + ((waveNumber == 6) ? "Boss" : waveNumber.ToString()));
+				line2.text = "Best: " + ((stats.max_stage_completed >= EnemyInfo.MAIN_STAGES) ? "Completed" : (waveNumber <= 0) ? "None" : "Stage " + stageNumber + " - " + ((waveNumber == EnemyInfo.WAVES_PER_STAGE) ? "Boss" : waveNumber.ToString()));
 				cg.alpha = 1;
 				cg.interactable = true;
 				break;
@@ -66,7 +66,7 @@ public class ClassMenuController : MonoBehaviour
 				break;
 			case GameState.GameMode.ULTIMATE:
 				//Ultimate Mode shows special message until the final stage has been completed
-				if(stats.max_stage_completed < 10)
+				if(stats.max_stage_completed < EnemyInfo.MAIN_STAGES)
 				{
 					line1.text = "Complete Campaign";
 					line2.text = "final stage to unlock";

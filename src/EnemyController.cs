@@ -302,7 +302,7 @@ public class EnemyController : MonoBehaviour
             pdlg.SetButton(1, "OK", null, null);
             GameController.inst.player.PlayBattleSound(PlayerController.BattleSound.TADA, 0f);
         }
-        if (boss_kills == 10 && stats.max_stage_completed < 10)
+        if (boss_kills == EnemyInfo.MAIN_STAGES && stats.max_stage_completed < EnemyInfo.MAIN_STAGES)
         {
             Sprite[] classImages = GameController.inst.player.playerClassImages;
             PopupDialog pdlg = GameController.inst.OpenMainPopup("Unlocked Boss Lair");

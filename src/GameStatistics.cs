@@ -13,7 +13,7 @@ public static class GameStatistics {
 		public long enemy_kills, boss_kills, ulti_kills, total_coins;
 		public int rank;
 		public long rank_xp;
-		// campaign waves reached: stage * 6 + wave + 1
+		// campaign waves reached: stage * EnemyInfo.WAVES_PER_STAGE + wave + 1
 		public int best_waves;
 		public long best_kills, best_ulti_bosses;
 		public int max_stage_completed, ulti_level;
@@ -124,7 +124,7 @@ public static class GameStatistics {
 				s.enemy_kills += kills;
 				s.boss_kills += bosses;
 				s.max_stage_completed = Math.Max(s.max_stage_completed, bosses);
-				s.best_waves = Math.Max(s.best_waves, GameState.stageNum * 6 + GameState.waveNum + 1);
+				s.best_waves = Math.Max(s.best_waves, GameState.stageNum * EnemyInfo.WAVES_PER_STAGE + GameState.waveNum + 1);
 				s.best_campaign_points = Math.Max(s.best_campaign_points, gainedRankXp);
 				break;
 			case GameState.GameMode.ENDLESS:
@@ -153,7 +153,7 @@ public static class GameStatistics {
 		}
 		// campaign (18-21) and boss lair (22-25) beaten per class
 		for (int i = 0; i < 4; i++) {
-			h[18 + i] = stats[i + 1].max_stage_completed >= 10;
+			h[18 + i] = stats[i + 1].max_stage_completed >= EnemyInfo.MAIN_STAGES;
 			if (h[22 + i] = stats[i + 1].best_ulti_bosses >= 25) rankXpBonus += 10;
 		}
 		if (h[18]) { damageBonus += 2; healthBonus += 2; }

@@ -39,7 +39,7 @@ public class MainMenuController : MonoBehaviour {
 			}
 			endlessDesc.text = "Complete Campaign\nstage " + 4 + " to unlock";
 		}
-		if (maxStageCompl >= 10) {
+		if (maxStageCompl >= EnemyInfo.MAIN_STAGES) {
 			ultimate.alpha = 1.0f;
 			ultimate.interactable = true;
 			if (origUltimateDesc != null) {

@@ -226,7 +226,7 @@ public class PlayerController : MonoBehaviour {
 				GameStatistics.Stats stats = GameStatistics.GetStats (playerClass);
 				// Breaks out without the congratulations dialog when the tenth boss falls before
 				// stage 10 is recorded as completed.
-				if (GameState.gameMode == GameState.GameMode.STORY && GameState.boss_kills == 10 && stats.max_stage_completed < 10) {
+				if (GameState.gameMode == GameState.GameMode.STORY && GameState.boss_kills == EnemyInfo.MAIN_STAGES && stats.max_stage_completed < EnemyInfo.MAIN_STAGES) {
 					break;
 				}
 				PopupDialog dialog = GameController.inst.OpenMainPopup ("Enemies Defeated!");

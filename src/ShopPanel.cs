@@ -85,7 +85,7 @@ public class ShopPanel : MonoBehaviour
             item.clickParameter = gemItems.Count + GEM_ID_OFFSET;
 
             // hide starter pack
-            if (sku.Equals("com.belmerio.monsterclicker.starterpack"))
+            if (sku.Equals(PurchaseController.SKU_STARTER_PACK))
             {
                 item.gameObject.SetActive(false);
             }

@@ -43,9 +43,9 @@ public class StatsPanel : MonoBehaviour {
             GameStatistics.Stats s = GameStatistics.GetStats(playerClass);
             rank[i].text = GameState.RankName(playerClass, s.rank);
             rankExp[i].text = s.rank_xp.ToString();
-            int stageNum = (s.best_waves - 1) / 6 + 1;
-            int wave = (s.best_waves - 1) % 6 + 1;
-            campaign[i].text = (wave <= 0 ? "None" : ("Stage " + stageNum + " - " + (wave == 6 ? "Boss" : "Wave " + wave)));
+            int stageNum = (s.best_waves - 1) / EnemyInfo.WAVES_PER_STAGE + 1;
+            int wave = (s.best_waves - 1) % EnemyInfo.WAVES_PER_STAGE + 1;
+            campaign[i].text = (wave <= 0 ? "None" : ("Stage " + stageNum + " - " + (wave == EnemyInfo.WAVES_PER_STAGE ? "Boss" : "Wave " + wave)));
             endless[i].text = (s.best_kills > 0 ? s.best_kills.ToString() : "None");
             bossLair[i].text = (s.best_ulti_bosses > 0 ? s.best_ulti_bosses.ToString() : "None");
         }
