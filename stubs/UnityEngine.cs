@@ -383,11 +383,9 @@ namespace UnityEngine {
 			foreach (Coroutine c in cos.ToArray())
 				if (!c.done && c.frame != frame && Time.time >= c.until && (c.wait == null || c.wait.done)) Resume(c);
 			cos.RemoveAll(c => c.done);
+			// an invoke cancelled by an earlier one this frame is gone from the list and does not run
 			foreach (Later l in invokes.ToArray())
-				if (Time.time >= l.t) {
-					invokes.Remove(l);
-					if (!l.m.dead) Call(l.m, l.name);
-				}
+				if (Time.time >= l.t && invokes.Remove(l) && !l.m.dead) Call(l.m, l.name);
 
 			foreach (GameObject g in all.ToArray())
 				if (Live(g) && g.activeInHierarchy)
